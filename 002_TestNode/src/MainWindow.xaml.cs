@@ -1,0 +1,23 @@
+using Positioner_Node;
+using System.Windows;
+using System.Windows.Controls;
+
+
+namespace TestNode
+{
+    /// <summary>
+    /// MainWindow.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            // Must run first; it assigns gd_main, which is null until then.
+            InitializeComponent();
+            UserControl page = new MainPage();
+            // Leaves the page as the grid's only child.
+            this.gd_main.Children.Clear();
+            this.gd_main.Children.Add(page);
+        }
+    }
+}
