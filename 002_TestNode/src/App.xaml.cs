@@ -1,4 +1,4 @@
-using Positioner_Node;
+using Positioner_Node_Setup;
 using System.Windows;
 
 namespace TestNode

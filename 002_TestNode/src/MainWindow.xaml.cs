@@ -1,4 +1,4 @@
-using Positioner_Node;
+using Positioner_Node_Setup;
 using System.Windows;
 using System.Windows.Controls;
 
