@@ -1,6 +1,7 @@
 using Positioner_Node_Setup;
 using System.Windows;
 using System.Windows.Controls;
+using TMcraft;
 
 
 namespace TestNode
@@ -18,6 +19,13 @@ namespace TestNode
             // Leaves the page as the grid's only child.
             this.gd_main.Children.Clear();
             this.gd_main.Children.Add(page);
+            // The host's part once the node closes: collect the script that a passed Save prepared.
+            Closing += (sender, e) =>
+            {
+                ScriptWriteProvider scriptWriter = new ScriptWriteProvider();
+                ((MainPage)page).InscribeScript(scriptWriter);
+                MessageBox.Show(scriptWriter.GetScript(), "Inscribed script");
+            };
         }
     }
 }
