@@ -219,9 +219,9 @@ namespace AUX_Toolbar
         }
 
         /// <summary>
-        /// int.Parse throws on empty or non-integer text. A bad limit box aborts the rest of Save,
-        /// because Button_Save1 catches nothing here. Order in iJointLimit: J7 lower, J7 upper, J8
-        /// lower, J8 upper.
+        /// int.Parse throws on empty or non-integer text. Button_Save1 catches it and stops Save
+        /// before anything is sent or written. Order in iJointLimit: J7 lower, J7 upper, J8 lower,
+        /// J8 upper.
         /// </summary>
         private void ReadTable()
         {
@@ -900,7 +900,7 @@ namespace AUX_Toolbar
         }
 
 
-        private void StartCalibrtion()
+        private bool StartCalibrtion()
         {
             int iTemp = 0;
             uint uFeedback = 0;
@@ -908,6 +908,7 @@ namespace AUX_Toolbar
             if (ToolbarUI == null || ToolbarUI.RobotStatusProvider == null)
             {
                 ShowWarningPopup("No Connection with TMflow");
+                return false;
             }
             else
             {
@@ -919,7 +920,7 @@ namespace AUX_Toolbar
                 if(uFeedback != 0)
                 {
                     ShowWarningPopup("Error while reseting calibration");
-                    return;
+                    return false;
                 }
 
                 iTemp = 0;
@@ -942,7 +943,7 @@ namespace AUX_Toolbar
                     {
                         MessageBox.Show("Error while adding calibration [" + i.ToString() + "] :Position:[" + string.Join(", ", CalibratedArray[i + iTemp].Position) +
                             "], [AUX:[" + string.Join(", ", CalibratedArray[i + iTemp].AUXJoint[..2]) + "]");
-                        return;
+                        return false;
                     }
                 }
                 // The J8 points start at slot 10 and go to axis 1. Slots 5–9 and 15–19 of the
@@ -958,7 +959,7 @@ namespace AUX_Toolbar
                     {
                         MessageBox.Show("Error while adding calibration [" + i.ToString() + "] :Position:[" + string.Join(", ", CalibratedArray[i + iTemp].Position) +
                             "], [AUX:[" + string.Join(", ", CalibratedArray[i + iTemp].AUXJoint[..2]) + "]");
-                        return;
+                        return false;
                     }
                 }
 
@@ -969,7 +970,7 @@ namespace AUX_Toolbar
                 if(uFeedback != 0)
                 {
                     MessageBox.Show("Error while getting calculation result");
-                    return;
+                    return false;
                 }
 
                 // The base is written before the DH table. If the DH write fails, the new base is
@@ -978,14 +979,14 @@ namespace AUX_Toolbar
                 if (uFeedback != 0)
                 {
                     MessageBox.Show("Error while writting result");
-                    return;
+                    return false;
                 }
 
                 uFeedback = ToolbarUI.AuxiliaryAxesProvider.SetDH(fcalibratedDH);
                 if (uFeedback != 0)
                 {
                     MessageBox.Show("Error while writting DH");
-                    return;
+                    return false;
                 }
 
                 strTemp = "Done, result = " + fCurrentAUXBase[0].ToString("0.0") + ", " + fCurrentAUXBase[1].ToString("0.0") + ", " + fCurrentAUXBase[2].ToString("0.0") + ", " + fCurrentAUXBase[3].ToString("0.0") + ", " + fCurrentAUXBase[4].ToString("0.0") + ", " + fCurrentAUXBase[5].ToString("0.0") + ", " +
@@ -1006,19 +1007,22 @@ namespace AUX_Toolbar
                 }
                     
                 ShowWarningPopup(strTemp);
+                return true;
             }
         }
         private void buttonCalibrate_Click(object sender, RoutedEventArgs e)
         {
-            // StartCalibrtion returns without signalling failure. WriteToRobot and the file write
-            // still run after a failed or skipped calibration, so the file can receive the
-            // previous or zeroed base, score and DH.
-            StartCalibrtion();
+            // StartCalibrtion returns false when the calibration failed or was skipped. The file
+            // is then left as it is, so a previously saved calibration is not overwritten.
+            bool bCalibrated = StartCalibrtion();
 
             // Sends the limits as they were last read by ReadTable, at load or on Save. Edits
             // typed into the limit boxes since then are not sent here.
             WriteToRobot();
-            WriteToFile_Calibration();
+            if (bCalibrated)
+            {
+                WriteToFile_Calibration();
+            }
         }
 
 
@@ -1224,7 +1228,16 @@ namespace AUX_Toolbar
         {
             // The order matters: the parsed limits must be in iJointLimit before they are sent to
             // the controller and then saved to the file.
-            ReadTable();
+            try
+            {
+                ReadTable();
+            }
+            catch (Exception ex)
+            {
+                ShowWarningPopup("Joint and speed limits must be whole numbers");
+                textBlockDebug_Status.Text = ex.Message;
+                return;
+            }
             WriteToRobot();
 
             WriteToFile_Setting();
