@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using System.Windows;
@@ -182,6 +183,9 @@ public partial class MainPage : UserControl , ITMcraftNodeEntry
     {
         try
         {            
+            // Started again each time the page is shown; UserControl_Unloaded stops it.
+            dispatcherTimer.Start();
+
             // Without a TMflow connection the file cannot be read, so data keeps its all-zero
             // defaults and Save will refuse.
             if (NodeUI == null || NodeUI.RobotStatusProvider == null)
@@ -196,6 +200,12 @@ public partial class MainPage : UserControl , ITMcraftNodeEntry
         {
             MessageBox.Show(ex.Message);
         }
+    }
+
+    private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+    {
+        // A running timer keeps the page alive, so it is stopped once the page is closed.
+        dispatcherTimer.Stop();
     }
 
     private void Btn_Save_Click(object sender, RoutedEventArgs e)
@@ -286,32 +296,32 @@ public partial class MainPage : UserControl , ITMcraftNodeEntry
                         UserSaveData.Clear();
 
                         // All five commands go out as one block in this order: base, then DH, then
-                        // joint limits, then speed. Values are rounded to three decimals, so a
-                        // base X of 12.34567 is sent as 12.346.
+                        // joint limits, then speed. Values are rounded to three decimals with a
+                        // point, whatever the locale, so a base X of 12.34567 is sent as 12.346.
                         var txt = "Aux_ChangeBase({"
-                            +data.AUXBase[0].ToString("0.000") + ","
-                            +data.AUXBase[1].ToString("0.000") + ","
-                            +data.AUXBase[2].ToString("0.000") + ","
-                            +data.AUXBase[3].ToString("0.000") + ","
-                            +data.AUXBase[4].ToString("0.000") + ","
-                            +data.AUXBase[5].ToString("0.000") + "})\n"
+                            +data.AUXBase[0].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            +data.AUXBase[1].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            +data.AUXBase[2].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            +data.AUXBase[3].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            +data.AUXBase[4].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            +data.AUXBase[5].ToString("0.000", CultureInfo.InvariantCulture) + "})\n"
                             + "Aux_SetCalibratedDH({"
-                            + data.calibratedDH[0].ToString("0.000") + ","
-                            + data.calibratedDH[1].ToString("0.000") + ","
-                            + data.calibratedDH[2].ToString("0.000") + ","
-                            + data.calibratedDH[3].ToString("0.000") + ","
+                            + data.calibratedDH[0].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            + data.calibratedDH[1].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            + data.calibratedDH[2].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            + data.calibratedDH[3].ToString("0.000", CultureInfo.InvariantCulture) + ","
                             + "0,"
-                            + data.calibratedDH[5].ToString("0.000") + ","
-                            + data.calibratedDH[6].ToString("0.000") + ","
-                            + data.calibratedDH[7].ToString("0.000") + ","
-                            + data.calibratedDH[8].ToString("0.000") + ","
+                            + data.calibratedDH[5].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            + data.calibratedDH[6].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            + data.calibratedDH[7].ToString("0.000", CultureInfo.InvariantCulture) + ","
+                            + data.calibratedDH[8].ToString("0.000", CultureInfo.InvariantCulture) + ","
                             + "0})\n"
                             + "Aux_SetJointOverLimit({"
-                            + data.AUXJointLimit[0].ToString("0") + ","
-                            + data.AUXJointLimit[1].ToString("0") + ","
-                            + data.AUXJointLimit[2].ToString("0") + ","
-                            + data.AUXJointLimit[3].ToString("0") + "})\n"
-                            + "Aux_SetJointSpeedLimit(" + data.AUXSpeedLimit.ToString("0") + ")\n"
+                            + data.AUXJointLimit[0].ToString("0", CultureInfo.InvariantCulture) + ","
+                            + data.AUXJointLimit[1].ToString("0", CultureInfo.InvariantCulture) + ","
+                            + data.AUXJointLimit[2].ToString("0", CultureInfo.InvariantCulture) + ","
+                            + data.AUXJointLimit[3].ToString("0", CultureInfo.InvariantCulture) + "})\n"
+                            + "Aux_SetJointSpeedLimit(" + data.AUXSpeedLimit.ToString("0", CultureInfo.InvariantCulture) + ")\n"
                             + "Display(\"AUX calibrated\")";
 
                         UserSaveData.Add(txt);
