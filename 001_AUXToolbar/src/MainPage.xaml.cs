@@ -39,7 +39,7 @@ namespace AUX_Toolbar
         private float[] fCurrentAUXPosition = new float[2];
         private float[] fCurrentAUXBase = new float[6];
         private DispatcherTimer _timer = new DispatcherTimer();
-        private DispatcherTimer _timer2 = new DispatcherTimer();
+        private DispatcherTimer _statusTimer = new DispatcherTimer();
         private DispatcherTimer _autoCloseTimer = new DispatcherTimer();
         private float fSpeed = 0.0f;
         private Boolean bMoveFlag = false, bMoveFlag_Last = false;
@@ -60,7 +60,7 @@ namespace AUX_Toolbar
 
         /// <summary>
         /// Slots 0–4 hold J7's P1–P5 and slots 10–14 hold J8's P1–P5. The offset of 10 is repeated
-        /// in UpdateCalibration, buttonRecord_Click and StartCalibrtion.
+        /// in UpdateCalibration, buttonRecord_Click and StartCalibration.
         /// </summary>
         private CalibrateArray[] CalibratedArray = new CalibrateArray[20]; //P1-P5 for Position2/J7 & Position1/J8
         public MainPage()
@@ -114,10 +114,10 @@ namespace AUX_Toolbar
             _timer.Tick += Timer_Tick;        // Attach the event handler
             _timer.Start();                  // Start the timer
 
-            _timer2 = new DispatcherTimer();
-            _timer2.Interval = TimeSpan.FromMilliseconds(1000); // Set the interval
-            _timer2.Tick += Timer_Tick1000;
-            _timer2.Start();
+            _statusTimer = new DispatcherTimer();
+            _statusTimer.Interval = TimeSpan.FromMilliseconds(1000); // Set the interval
+            _statusTimer.Tick += StatusTimer_Tick;
+            _statusTimer.Start();
 
             // Initialize timer
             _autoCloseTimer = new DispatcherTimer
@@ -205,7 +205,7 @@ namespace AUX_Toolbar
         /// Device status is polled once a second, and only while the SETTING tab is selected, so
         /// the provider is not queried while the operator is jogging.
         /// </summary>
-        private void Timer_Tick1000(object sender, EventArgs e)
+        private void StatusTimer_Tick(object sender, EventArgs e)
         {
             if (TabSETTING.IsSelected)
             {
@@ -219,7 +219,7 @@ namespace AUX_Toolbar
         }
 
         /// <summary>
-        /// int.Parse throws on empty or non-integer text. Button_Save1 catches it and stops Save
+        /// int.Parse throws on empty or non-integer text. buttonSave_Click catches it and stops Save
         /// before anything is sent or written. Order in iJointLimit: J7 lower, J7 upper, J8 lower,
         /// J8 upper.
         /// </summary>
@@ -476,20 +476,20 @@ namespace AUX_Toolbar
             if (ToolbarUI == null || ToolbarUI.AuxiliaryAxesProvider == null)
                 return;
 
-            float fPosition_temp = 0;
+            float fJogTarget = 0;
             switch (intSelectedJoint)
             {
                 case 0:
-                    fPosition_temp = iJointLimit[1];
+                    fJogTarget = iJointLimit[1];
                     break;
                 case 1:
-                    fPosition_temp = iJointLimit[3];
+                    fJogTarget = iJointLimit[3];
                     break;
             }
 
             // The movement flag is set even if the jog command returns an error code. uCMDFeedback
             // is not checked.
-            uCMDFeedback = ToolbarUI.AuxiliaryAxesProvider.JogSingleAxis(intSelectedJoint, fPosition_temp, (int)fSpeed);
+            uCMDFeedback = ToolbarUI.AuxiliaryAxesProvider.JogSingleAxis(intSelectedJoint, fJogTarget, (int)fSpeed);
             bMoveFlag = true;
         }
 
@@ -498,18 +498,18 @@ namespace AUX_Toolbar
             if (ToolbarUI == null || ToolbarUI.AuxiliaryAxesProvider == null)
                 return;
 
-            float fPosition_temp = 0;
+            float fJogTarget = 0;
             switch (intSelectedJoint)
             {
                 case 0:
-                    fPosition_temp = iJointLimit[0];
+                    fJogTarget = iJointLimit[0];
                     break;
                 case 1:
-                    fPosition_temp = iJointLimit[2];
+                    fJogTarget = iJointLimit[2];
                     break;
             }
 
-            uCMDFeedback = ToolbarUI.AuxiliaryAxesProvider.JogSingleAxis(intSelectedJoint, fPosition_temp, (int)fSpeed);
+            uCMDFeedback = ToolbarUI.AuxiliaryAxesProvider.JogSingleAxis(intSelectedJoint, fJogTarget, (int)fSpeed);
             bMoveFlag = true;
         }
 
@@ -761,21 +761,21 @@ namespace AUX_Toolbar
         /// </summary>
         private void UpdateCalibration()
         {
-            int iTemp = 0;
+            int iSlotOffset = 0;
             if (intSelectedJointCalibration == 0)
             {
-                iTemp = 0;
+                iSlotOffset = 0;
             }
             else if (intSelectedJointCalibration == 1)
             {
-                iTemp = 10;
+                iSlotOffset = 10;
             }
             
-            labelCalibratedStatusP1.Content = CalibratedArray[0+iTemp].Calibrated;
-            labelCalibratedStatusP2.Content = CalibratedArray[1+iTemp].Calibrated;
-            labelCalibratedStatusP3.Content = CalibratedArray[2+iTemp].Calibrated;
-            labelCalibratedStatusP4.Content = CalibratedArray[3+iTemp].Calibrated;
-            labelCalibratedStatusP5.Content = CalibratedArray[4+iTemp].Calibrated;
+            labelCalibratedStatusP1.Content = CalibratedArray[0+iSlotOffset].Calibrated;
+            labelCalibratedStatusP2.Content = CalibratedArray[1+iSlotOffset].Calibrated;
+            labelCalibratedStatusP3.Content = CalibratedArray[2+iSlotOffset].Calibrated;
+            labelCalibratedStatusP4.Content = CalibratedArray[3+iSlotOffset].Calibrated;
+            labelCalibratedStatusP5.Content = CalibratedArray[4+iSlotOffset].Calibrated;
         }
 
         /// <summary>
@@ -784,47 +784,47 @@ namespace AUX_Toolbar
         /// </summary>
         private void buttonRecord_Click(object sender, RoutedEventArgs e)
         {
-            int iTemp = 0;
+            int iSlotOffset = 0;
             string strTemp = "";
 
             if (intSelectedJointCalibration == 0)
             {
-                iTemp = 0;
+                iSlotOffset = 0;
             }
             else if (intSelectedJointCalibration == 1)
             {
-                iTemp = 10;
+                iSlotOffset = 10;
             }
 
             if (RadioButtonP1.IsChecked == true)
             {
-                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[0+iTemp].Position, 6);
-                Array.Copy(fCurrentAUXPosition, CalibratedArray[0+iTemp].AUXJoint, 2);
-                CalibratedArray[0 + iTemp].Calibrated = "CALIBRATED";
+                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[0+iSlotOffset].Position, 6);
+                Array.Copy(fCurrentAUXPosition, CalibratedArray[0+iSlotOffset].AUXJoint, 2);
+                CalibratedArray[0 + iSlotOffset].Calibrated = "CALIBRATED";
             }
             if (RadioButtonP2.IsChecked == true)
             {
-                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[1 + iTemp].Position, 6);
-                Array.Copy(fCurrentAUXPosition, CalibratedArray[1 + iTemp].AUXJoint, 2);
-                CalibratedArray[1 + iTemp].Calibrated = "CALIBRATED";
+                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[1 + iSlotOffset].Position, 6);
+                Array.Copy(fCurrentAUXPosition, CalibratedArray[1 + iSlotOffset].AUXJoint, 2);
+                CalibratedArray[1 + iSlotOffset].Calibrated = "CALIBRATED";
             }
             if (RadioButtonP3.IsChecked == true)
             {
-                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[2 + iTemp].Position, 6);
-                Array.Copy(fCurrentAUXPosition, CalibratedArray[2 + iTemp].AUXJoint, 2);
-                CalibratedArray[2 + iTemp].Calibrated = "CALIBRATED";
+                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[2 + iSlotOffset].Position, 6);
+                Array.Copy(fCurrentAUXPosition, CalibratedArray[2 + iSlotOffset].AUXJoint, 2);
+                CalibratedArray[2 + iSlotOffset].Calibrated = "CALIBRATED";
             }
             if (RadioButtonP4.IsChecked == true)
             {
-                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[3 + iTemp].Position, 6);
-                Array.Copy(fCurrentAUXPosition, CalibratedArray[3 + iTemp].AUXJoint, 2);
-                CalibratedArray[3 + iTemp].Calibrated = "CALIBRATED";
+                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[3 + iSlotOffset].Position, 6);
+                Array.Copy(fCurrentAUXPosition, CalibratedArray[3 + iSlotOffset].AUXJoint, 2);
+                CalibratedArray[3 + iSlotOffset].Calibrated = "CALIBRATED";
             }
             if (RadioButtonP5.IsChecked == true)
             {
-                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[4 + iTemp].Position, 6);
-                Array.Copy(fCurrentAUXPosition, CalibratedArray[4 + iTemp].AUXJoint, 2);
-                CalibratedArray[4 + iTemp].Calibrated = "CALIBRATED";
+                Array.Copy(fCurrentRobotPosition_6x1, CalibratedArray[4 + iSlotOffset].Position, 6);
+                Array.Copy(fCurrentAUXPosition, CalibratedArray[4 + iSlotOffset].AUXJoint, 2);
+                CalibratedArray[4 + iSlotOffset].Calibrated = "CALIBRATED";
             }
             strTemp = "[ " + fCurrentRobotPosition_12x1[0].ToString("0.0") + ", " + fCurrentRobotPosition_12x1[1].ToString("0.0") + ", " +
                      fCurrentRobotPosition_12x1[2].ToString("0.0") + ", " + fCurrentRobotPosition_12x1[3].ToString("0.0") + ", " + fCurrentRobotPosition_12x1[4].ToString("0.0") + ", " +
@@ -900,9 +900,9 @@ namespace AUX_Toolbar
         }
 
 
-        private bool StartCalibrtion()
+        private bool StartCalibration()
         {
-            int iTemp = 0;
+            int iSlotOffset = 0;
             uint uFeedback = 0;
 
             if (ToolbarUI == null || ToolbarUI.RobotStatusProvider == null)
@@ -923,9 +923,9 @@ namespace AUX_Toolbar
                     return false;
                 }
 
-                iTemp = 0;
+                iSlotOffset = 0;
                 
-                float[] fRotation18V = new float[6];
+                float[] fRotation = new float[6];
                 
 
                 // The J7 points live in slots 0–4 and go to axis 0; points still marked
@@ -933,32 +933,32 @@ namespace AUX_Toolbar
                 // so a check after a skip re-tests the previous call.
                 for (int i = 0; i < 5; i++)
                 {
-                    if(CalibratedArray[i+iTemp].Calibrated == "CALIBRATED")
+                    if(CalibratedArray[i+iSlotOffset].Calibrated == "CALIBRATED")
                     {
                         // The rotation argument is an all-zero six-element array. Only the first
                         // two AUX angles are passed, even though AUXJoint holds six.
-                        uFeedback = ToolbarUI.AuxiliaryAxesProvider.AddCalibrationPos(0, CalibratedArray[i + iTemp].Position, fRotation18V, CalibratedArray[i + iTemp].AUXJoint[..2]);
+                        uFeedback = ToolbarUI.AuxiliaryAxesProvider.AddCalibrationPos(0, CalibratedArray[i + iSlotOffset].Position, fRotation, CalibratedArray[i + iSlotOffset].AUXJoint[..2]);
                     }
                     if (uFeedback != 0)
                     {
-                        MessageBox.Show("Error while adding calibration [" + i.ToString() + "] :Position:[" + string.Join(", ", CalibratedArray[i + iTemp].Position) +
-                            "], [AUX:[" + string.Join(", ", CalibratedArray[i + iTemp].AUXJoint[..2]) + "]");
+                        MessageBox.Show("Error while adding calibration [" + i.ToString() + "] :Position:[" + string.Join(", ", CalibratedArray[i + iSlotOffset].Position) +
+                            "], [AUX:[" + string.Join(", ", CalibratedArray[i + iSlotOffset].AUXJoint[..2]) + "]");
                         return false;
                     }
                 }
                 // The J8 points start at slot 10 and go to axis 1. Slots 5–9 and 15–19 of the
                 // 20-entry array are never read or written.
-                iTemp = 10;
+                iSlotOffset = 10;
                 for (int i = 0; i < 5; i++)
                 {
-                    if (CalibratedArray[i + iTemp].Calibrated == "CALIBRATED")
+                    if (CalibratedArray[i + iSlotOffset].Calibrated == "CALIBRATED")
                     {
-                        uFeedback = ToolbarUI.AuxiliaryAxesProvider.AddCalibrationPos(1, CalibratedArray[i + iTemp].Position, fRotation18V, CalibratedArray[i + iTemp].AUXJoint[..2]);
+                        uFeedback = ToolbarUI.AuxiliaryAxesProvider.AddCalibrationPos(1, CalibratedArray[i + iSlotOffset].Position, fRotation, CalibratedArray[i + iSlotOffset].AUXJoint[..2]);
                     }
                     if (uFeedback != 0)
                     {
-                        MessageBox.Show("Error while adding calibration [" + i.ToString() + "] :Position:[" + string.Join(", ", CalibratedArray[i + iTemp].Position) +
-                            "], [AUX:[" + string.Join(", ", CalibratedArray[i + iTemp].AUXJoint[..2]) + "]");
+                        MessageBox.Show("Error while adding calibration [" + i.ToString() + "] :Position:[" + string.Join(", ", CalibratedArray[i + iSlotOffset].Position) +
+                            "], [AUX:[" + string.Join(", ", CalibratedArray[i + iSlotOffset].AUXJoint[..2]) + "]");
                         return false;
                     }
                 }
@@ -1012,9 +1012,9 @@ namespace AUX_Toolbar
         }
         private void buttonCalibrate_Click(object sender, RoutedEventArgs e)
         {
-            // StartCalibrtion returns false when the calibration failed or was skipped. The file
+            // StartCalibration returns false when the calibration failed or was skipped. The file
             // is then left as it is, so a previously saved calibration is not overwritten.
-            bool bCalibrated = StartCalibrtion();
+            bool bCalibrated = StartCalibration();
 
             // Sends the limits as they were last read by ReadTable, at load or on Save. Edits
             // typed into the limit boxes since then are not sent here.
@@ -1224,7 +1224,7 @@ namespace AUX_Toolbar
             }
 
         }
-        private void Button_Save1(object sender, RoutedEventArgs e)
+        private void buttonSave_Click(object sender, RoutedEventArgs e)
         {
             // The order matters: the parsed limits must be in iJointLimit before they are sent to
             // the controller and then saved to the file.
