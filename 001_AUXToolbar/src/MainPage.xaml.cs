@@ -3,22 +3,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Media;
 using System.Windows.Media;
 using System.Collections.Generic;
 using System.Text.Json;
-using Microsoft.Win32;
 using MessageBox = System.Windows.MessageBox;
 using Application = System.Windows.Application;
-using System.Xml.Serialization;
-using System.Runtime.Intrinsics.Arm;
-using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using TMcraft;
-using System.Security.Policy;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using System.Net.Mail;
 
 namespace AUX_Toolbar
 {
@@ -579,7 +572,7 @@ namespace AUX_Toolbar
         }
 
         // Touch event handler for TouchUp event
-        private void imageMinus_PreviewTouchUp(object? sender, System.Windows.Input.TouchEventArgs e)
+        private void imageMinus_PreviewTouchUp(object sender, System.Windows.Input.TouchEventArgs e)
         {
             // Delegate to shared method
             JogEnd();
@@ -591,7 +584,7 @@ namespace AUX_Toolbar
             JogEnd();
         }
 
-        private void imagePlus_PreviewTouchDown(object? sender, System.Windows.Input.TouchEventArgs e)
+        private void imagePlus_PreviewTouchDown(object sender, System.Windows.Input.TouchEventArgs e)
         {
             JogFWD();
         }

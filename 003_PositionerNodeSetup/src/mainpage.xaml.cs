@@ -4,13 +4,8 @@ using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using System.Windows;
-using System.Windows.Documents;
-using System.Windows.Media.Animation;
-using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using System.Runtime.ConstrainedExecution;
-using System.Security.Policy;
 using System.IO;
 using TMcraft;
 
@@ -51,7 +46,7 @@ public partial class MainPage : UserControl , ITMcraftNodeEntry
         _autoCloseTimer.Start();
     }
       
-    private void AutoCloseTimer_Tick(object? sender, EventArgs e)
+    private void AutoCloseTimer_Tick(object sender, EventArgs e)
     {
 
         _autoCloseTimer.Stop();
