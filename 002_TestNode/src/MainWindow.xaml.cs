@@ -1,6 +1,5 @@
 using Positioner_Node_Setup;
 using System.Windows;
-using System.Windows.Controls;
 using TMcraft;
 
 
@@ -15,7 +14,7 @@ namespace TestNode
         {
             // Must run first; it assigns gd_main, which is null until then.
             InitializeComponent();
-            UserControl page = new MainPage();
+            MainPage page = new MainPage();
             // Leaves the page as the grid's only child.
             this.gd_main.Children.Clear();
             this.gd_main.Children.Add(page);
@@ -23,7 +22,7 @@ namespace TestNode
             Closing += (sender, e) =>
             {
                 ScriptWriteProvider scriptWriter = new ScriptWriteProvider();
-                ((MainPage)page).InscribeScript(scriptWriter);
+                page.InscribeScript(scriptWriter);
                 MessageBox.Show(scriptWriter.GetScript(), "Inscribed script");
             };
         }

@@ -170,8 +170,6 @@ public partial class MainPage : UserControl , ITMcraftNodeEntry
                 scriptWriter.AppendScript(UserSaveData[i]);
                 
             }
-            string script2 = scriptWriter.GetScript();
-
         }
     }
     private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -256,8 +254,7 @@ public partial class MainPage : UserControl , ITMcraftNodeEntry
                     // matches names case-sensitively. Arrays in the file replace the defaults, so
                     // a shorter array makes the indexing below throw, and the catch reports it as
                     // a file reading error.
-                    var dataVar = JsonSerializer.Deserialize<Data>(parameters);
-                    data = dataVar;
+                    data = JsonSerializer.Deserialize<Data>(parameters);
                     if (data != null)
                     {
                         Base_X.Text = data.AUXBase[0].ToString("0.00");
